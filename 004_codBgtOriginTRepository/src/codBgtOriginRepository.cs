@@ -1,12 +1,13 @@
 using Core.Repository;
 using codBgtOriginT.Domain;
+using codBgtOriginT.Interface.Repository;
 using System;
 using System.Data.Common;
 using MyLibrary;
 
 namespace codBgtOriginT.Repository
 {
-    public class codBgtOriginRepository : GenericADORepository<codBgtOrigin>, IDisposable
+    public class codBgtOriginRepository : GenericADORepository<codBgtOrigin>, IcodBgtOriginRepository, IDisposable
     {
         public codBgtOriginRepository(string pConnectionString, string pProviderName)
             : base(pConnectionString, pProviderName)

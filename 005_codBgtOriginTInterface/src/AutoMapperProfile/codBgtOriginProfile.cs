@@ -4,18 +4,22 @@ using codBgtOriginT.Domain.DTOs;
 
 namespace codBgtOriginT.Interface.AutoMapperProfile
 {
+    /// <summary>
+    /// Registers mappings in both directions so records and transfer objects convert either way.
+    /// </summary>
     public class codBgtOriginProfile : Profile
     {
         /// <summary>
-        /// AutoMapper maps are one-way, so both directions are registered here, on the static
-        /// Mapper shared process-wide.
+        /// AutoMapper maps are one-way, so both directions are registered here; the profile is
+        /// added once to the static Mapper shared process-wide.
         /// </summary>
-        protected override void Configure()
+        public codBgtOriginProfile()
         {
+            // Properties are matched by name; unmatched members are left unmapped.
             // 資料庫取出來要轉到前端的用.Domain.Model.dto
-            Mapper.CreateMap<codBgtOrigin, codBgtOriginDTO>();
+            CreateMap<codBgtOrigin, codBgtOriginDTO>();
             //前端轉到資料庫的用
-            Mapper.CreateMap<codBgtOriginDTO, codBgtOrigin>();
+            CreateMap<codBgtOriginDTO, codBgtOrigin>();
         }
     }
 }

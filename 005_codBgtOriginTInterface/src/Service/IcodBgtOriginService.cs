@@ -1,4 +1,3 @@
-using Core.Service;
 using codBgtOriginT.Domain.DTOs;
 using codBgtOriginT.Domain;
 
