@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using codBgtOriginT.Biz;
+using codBgtOriginT.Domain;
 using codBgtOriginT.Domain.DTOs;
 using codBgtOriginT.Interface.Service;
 using codBgtOriginT.Repository;
@@ -65,8 +66,11 @@ namespace codBgtOriginT.Tests
         [Fact]
         public void NewData_EmptyOrgCodeThrowsItsNumberedMessage()
         {
-            var ex = Assert.Throws<Exception>(() => _service.NewData(new codBgtOriginDTO { orgCode = "" }));
-            Assert.Equal("1. orgCode不得為空！", ex.Message);
+            foreach (string code in new[] { "", null })
+            {
+                var ex = Assert.Throws<Exception>(() => _service.NewData(new codBgtOriginDTO { orgCode = code }));
+                Assert.Equal("1. orgCode不得為空！", ex.Message);
+            }
         }
 
         [Fact]
@@ -166,6 +170,16 @@ namespace codBgtOriginT.Tests
             Assert.Equal(1, service.DeleteDataByKeys("D1"));
             Assert.Empty(_service.SelectDataByKeys("D1"));
             Assert.Single(_service.SelectDataByKeys("D2"));
+        }
+
+        [Fact]
+        public void Repository_NullCodeDeletesAndUpdatesNoRow()
+        {
+            Add("R1");
+            var repository = new codBgtOriginRepository(_db.ConnectionString, "System.Data.SqlClient");
+            Assert.Equal(0, repository.DeleteData(new codBgtOrigin()));
+            Assert.Equal(0, repository.UpdateData(new codBgtOrigin { orgName = "overwritten" }));
+            Assert.Equal("name", _service.SelectDataByKeys("R1").Single().orgName);
         }
     }
 }

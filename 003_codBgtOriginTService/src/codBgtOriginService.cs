@@ -84,7 +84,7 @@ namespace codBgtOriginT.Service
                 int rowAffected = 0;
                 try
                 {
-                    if (string.IsNullOrEmpty(porgCodeOld.ToString()))
+                    if (string.IsNullOrEmpty(porgCodeOld))
                     {
                         throw new ArgumentNullException("porgCodeOld");
                     }
@@ -145,7 +145,7 @@ namespace codBgtOriginT.Service
                     // each message to keep the numbering in order.
                     int checkId = 1;
                     //誰誰誰不得為空
-                    if (string.IsNullOrEmpty(pDataModel.orgCode.ToString()))
+                    if (string.IsNullOrEmpty(pDataModel.orgCode))
                     {
                         checkMaessage += (!string.IsNullOrEmpty(checkMaessage) ? Environment.NewLine : string.Empty) + string.Format("{0}. orgCode不得為空！", checkId.ToString());
                         checkId++;
@@ -343,7 +343,7 @@ namespace codBgtOriginT.Service
         /// <returns></returns>
         public IEnumerable<codBgtOriginDTO> SelectDataByKeys(string porgCode)
         {
-            if (string.IsNullOrEmpty(porgCode.ToString()))
+            if (string.IsNullOrEmpty(porgCode))
             {
                 throw new ArgumentNullException("porgCode");
             }
@@ -362,7 +362,7 @@ namespace codBgtOriginT.Service
         /// <returns>刪除的資料筆數</returns>
         public int DeleteDataByKeys(string porgCode)
         {
-            if (string.IsNullOrEmpty(porgCode.ToString()))
+            if (string.IsNullOrEmpty(porgCode))
             {
                 throw new ArgumentNullException("porgCode");
             }

@@ -77,12 +77,12 @@ VALUES
 
         protected override string DeleteSQL(string pWHERE)
         {
-            // The row is chosen by the same orgCode rule as the list query.
+            // The row is chosen by its orgCode; unlike the list query, a null orgCode matches no row.
             string lSQL = @"
 DELETE A
     FROM codBgtOrigin A
     WHERE 1 = 1
-	AND (A.orgCode = @orgCode OR @orgCode IS NULL)
+	AND A.orgCode = @orgCode
 
 ";
             return lSQL.DeleteSqlExtension(pWHERE);
@@ -91,7 +91,8 @@ DELETE A
         protected override string UpdateSQL(string pSET, string pWHERE)
         {
             // orgCode is both set and matched from the one @orgCode parameter, so this statement
-            // can never change an organisation's code, only the other columns of that row.
+            // can never change an organisation's code, only the other columns of that row; a null
+            // orgCode matches no row.
             string lSQL = @"
 UPDATE A
     SET codCodeVer = @codCodeVer,
@@ -106,7 +107,7 @@ orgKind = @orgKind
 
     FROM codBgtOrigin A
     WHERE 1 = 1
-	AND (A.orgCode = @orgCode OR @orgCode IS NULL)
+	AND A.orgCode = @orgCode
 
 ";
             return lSQL.UpdateSqlExtension(pSET, pWHERE);
