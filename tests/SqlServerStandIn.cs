@@ -32,7 +32,7 @@ namespace codBgtOriginT.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             _server = Process.Start(new ProcessStartInfo("python3", string.Format(
-                "stubs/sqlserver.py {0} \"{1}\" 004_codBgtOriginTRepository/sql/codBgtOrigin.sql 001_codBgtOriginTDAT/sql/actWay.sql",
+                "stubs/sqlserver.py {0} \"{1}\" Repository/sql/codBgtOrigin.sql DAT/sql/actWay.sql",
                 port, _dbFile)) { WorkingDirectory = root, UseShellExecute = false });
             for (int tries = 0; ; tries++)
             {
