@@ -10,8 +10,7 @@ namespace codBgtOriginT.Biz
         public int getSystemNo(int tmpDefault_Year, string tmpConnectionTxt)
         {
             // A new data-layer object is created on every call.
-            codBgtOriginT.DAT.codBgtOriginT01 tmpcodBgtOriginT01 = new codBgtOriginT.DAT.codBgtOriginT01();
-            return tmpcodBgtOriginT01.getSystemNo(tmpDefault_Year, tmpConnectionTxt);
+            return new codBgtOriginT01().getSystemNo(tmpDefault_Year, tmpConnectionTxt);
         }
     }
 }

@@ -40,7 +40,6 @@ namespace codBgtOriginT.Service
         {
             using (TransactionScope scope = new TransactionScope())
             {
-                Transaction tx = Transaction.Current;
                 int rowAffected = 0;
                 try
                 {
